@@ -138,7 +138,7 @@ namespace TormeLin
 
                     // An in-memory TIFF turns the bitmap into a Pix that Tesseract can read.
                     var memStream = new MemoryStream();
-                    outBitmap.Save(memStream, ImageFormat.Tiff);
+                    outBitmap.Save(memStream, System.Drawing.Imaging.ImageFormat.Tiff);
                     var byts = memStream.ToArray();
                     memStream.Close();
                     memStream.Dispose();

@@ -1,6 +1,5 @@
 using log4net;
 using log4net.Core;
-using TormeLin.UserControls;
 using System;
 using System.Reflection;
 using System.Windows;
