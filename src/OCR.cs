@@ -150,9 +150,9 @@ namespace TormeLin
                     perf.ScanStart();
 
                     var page = _tesseract.Process(pix, psm);
-                    // Newlines are removed, not turned into spaces, so words on adjacent lines
-                    // join; repeated spaces yield empty entries.
-                    result = new string((page.GetText()?.ToLowerInvariant() ?? "").Where(c => char.IsLetterOrDigit(c) || c == ' ').ToArray()).Split(' ').ToList();
+                    // Spaces and newlines both end a word, so words on adjacent lines stay apart;
+                    // repeated separators yield empty entries.
+                    result = new string((page.GetText()?.ToLowerInvariant() ?? "").Where(c => char.IsLetterOrDigit(c) || c == ' ' || c == '\n').ToArray()).Split(' ', '\n').ToList();
                     page.Dispose();
 
                     perf.ScanFinished();

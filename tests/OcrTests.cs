@@ -30,5 +30,44 @@ namespace ObdaLin.Tests
         {
             Assert.Equal(new[] { "attack", "now" }, Words(Ocr.DoScanWords(Draw("Attack Now"))));
         }
+
+        [Fact]
+        public void DoScanWordsKeepsWordsOnAdjacentLinesApart()
+        {
+            Assert.Equal(new[] { "attack", "now", "gold", "42" }, Words(Ocr.DoScanWords(Draw("Attack now", "Gold 42"))));
+        }
+
+        [Fact]
+        public void DoScanNumbersReadsDigitsOnlyAndRestoresLetters()
+        {
+            Assert.Equal(new[] { "42" }, Words(Ocr.DoScanNumbers(Draw("Gold 42"))));
+            Assert.Equal(new[] { "gold", "42" }, Words(Ocr.DoScanWords(Draw("Gold 42"))));
+        }
+
+        [Fact]
+        public void DoScanWordsReadsOnlyTheCropAndGivesNothingForACropOutsideTheBitmap()
+        {
+            Assert.Equal(new[] { "gold", "42" }, Words(Ocr.DoScanWords(Draw("Attack now", "Gold 42"), left: 0, top: 60, right: 400, bottom: 120)));
+            Assert.Empty(Ocr.DoScanWords(Draw("Gold 42"), left: 300, top: 0, right: 500, bottom: 60));
+        }
+
+        [Fact]
+        public void EachScanAddsToTheScanCount()
+        {
+            var before = Config.TotalScans;
+            Ocr.DoScanWords(Draw("Gold 42"));
+            Ocr.DoScanWords(Draw("Gold 42"), left: 300, top: 0, right: 500, bottom: 60);
+            Assert.Equal(before + 2, Config.TotalScans);
+        }
+
+        [Fact]
+        public void KeywordsMatchAnyOrAll()
+        {
+            var screen = new List<string> { "attack", "now" };
+            Assert.True(OCR.AnyKeywords(screen, new List<string> { "gold", "now" }));
+            Assert.False(OCR.AnyKeywords(screen, new List<string> { "gold" }));
+            Assert.True(OCR.AllKeywords(screen, new List<string> { "now", "attack" }));
+            Assert.False(OCR.AllKeywords(screen, new List<string> { "now", "gold" }));
+        }
     }
 }
