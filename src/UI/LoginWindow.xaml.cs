@@ -80,7 +80,7 @@ namespace TormeLin.UI
                 var ipaddr = GetLocalIPAddress();
                 var loginUrl =
                     "http://updates.example/bot/240225/"+"auth/"
-                    +"LOGIN_PLACEHOLDER" + "/" +"PASSWORD_PLACEHOLDER" + "/"
+                    +Settings.Default.user + "/" +Settings.Default.password + "/"
                     + ipaddr;
                 var answer = await _webclient.GetStringAsync(loginUrl);
                 Log.Info("Response string: " + answer);
