@@ -60,16 +60,20 @@ namespace TormeLin
         }
 
         /// <summary>
-        /// Digits mode is on only for this one scan and is switched back afterwards.
+        /// Digits mode is on only for this one scan and is switched back afterwards; both switches
+        /// hold the scan lock, so other scans never see digits mode.
         /// </summary>
         public List<string> DoScanNumbers(Bitmap bitmap, string purpose = "General scan", bool
                     applyMask = false, int left = 0, int top = 0, int right = 100, int bottom = 100, bool
                     overrideThresh = false, int overrideVal = 120, bool invert = false, PageSegMode psm = PageSegMode.Auto)
         {
-            SetDigitsMode(true);
-            var result = DoScanWords(bitmap, purpose, applyMask, left, top, right, bottom, overrideThresh, overrideVal, invert, psm);
-            SetDigitsMode(false);
-            return result;
+            lock (_scanLock)
+            {
+                SetDigitsMode(true);
+                var result = DoScanWords(bitmap, purpose, applyMask, left, top, right, bottom, overrideThresh, overrideVal, invert, psm);
+                SetDigitsMode(false);
+                return result;
+            }
         }
 
         /// <summary>
@@ -165,8 +169,8 @@ namespace TormeLin
                 }
                 finally
                 {
-                    // Frees whatever intermediate image an exception left alive. Each step sets a
-                    // variable to null once it is disposed, so nothing is freed twice.
+                    // Frees the cropped copy and whatever intermediate image an exception left alive.
+                    // Each step sets a variable to null once it is disposed, so nothing is freed twice.
                     if (bgrImage != null)
                         bgrImage.Dispose();
                     if (fImage1 != null)
@@ -179,6 +183,8 @@ namespace TormeLin
                         fImage4.Dispose();
                     if (outBitmap != null)
                         outBitmap.Dispose();
+                    if (bm != bitmap)
+                        bm.Dispose();
                 }
                 perf.Done();
                 return result;

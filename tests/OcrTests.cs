@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using TormeLin;
 using Xunit;
 
@@ -42,6 +44,24 @@ namespace ObdaLin.Tests
         {
             Assert.Equal(new[] { "42" }, Words(Ocr.DoScanNumbers(Draw("Gold 42"))));
             Assert.Equal(new[] { "gold", "42" }, Words(Ocr.DoScanWords(Draw("Gold 42"))));
+        }
+
+        [Fact]
+        public void AWordScanKeepsLettersWhileANumberScanWaitsForTheEngine()
+        {
+            var scanLock = typeof(OCR).GetField("_scanLock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Ocr);
+            Thread numbers;
+            List<string> words;
+            lock (scanLock)
+            {
+                numbers = new Thread(() => Ocr.DoScanNumbers(Draw("Gold 42")));
+                numbers.Start();
+                while (numbers.ThreadState != ThreadState.WaitSleepJoin)
+                    Thread.Sleep(10);
+                words = Words(Ocr.DoScanWords(Draw("Gold 42")));
+            }
+            numbers.Join();
+            Assert.Equal(new[] { "gold", "42" }, words);
         }
 
         [Fact]
