@@ -1,3 +1,5 @@
+using log4net;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using TormeLin.Properties;
@@ -9,7 +11,7 @@ namespace TormeLin.UI
     /// </summary>
     public partial class MainWindow : Window
     {
-        private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         public MainWindow()
         {
