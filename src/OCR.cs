@@ -93,10 +93,10 @@ namespace TormeLin
                 perf.ContentionPassed();
                 
                 Image<Bgr, Byte> bgrImage = null;
-                Image<Gray, float> fImage1 = null;
-                Image<Gray, float> fImage2 = null;
-                Image<Gray, float> fImage3 = null;
-                Image<Gray, float> fImage4 = null;
+                Image<Gray, float> resizedImage = null;
+                Image<Gray, float> smoothedImage = null;
+                Image<Gray, float> grayImage = null;
+                Image<Gray, float> binaryImage = null;
                 Bitmap outBitmap = null;
 
                 try
@@ -107,38 +107,38 @@ namespace TormeLin
                         bm = bm.Clone(new Rectangle(left, top, right - left, bottom - top), bm.PixelFormat);
 
                     bgrImage = bm.ToImage<Bgr, Byte>();
-                    fImage3 = bgrImage.Convert<Gray, float>();
+                    grayImage = bgrImage.Convert<Gray, float>();
                     bgrImage.Dispose();
 
                     bgrImage = null;
                     // Cubic upscale by the configured factors; e.g. a 50x20 crop with factors 3
                     // and 2 becomes 150x40.
-                    fImage1 = fImage3.Resize(bm.Width * Config.OcrXMultiplier, bm.Height * Config.OcrYMultiplier, Emgu.CV.CvEnum.Inter.Cubic, false);
-                    fImage3.Dispose();
+                    resizedImage = grayImage.Resize(bm.Width * Config.OcrXMultiplier, bm.Height * Config.OcrYMultiplier, Emgu.CV.CvEnum.Inter.Cubic, false);
+                    grayImage.Dispose();
 
-                    fImage3 = null;
+                    grayImage = null;
                     // The bilateral filter reduces noise while keeping glyph edges sharp before
                     // thresholding.
-                    fImage2 = fImage1.SmoothBilateral(3, 75, 75);
-                    fImage1.Dispose();
+                    smoothedImage = resizedImage.SmoothBilateral(3, 75, 75);
+                    resizedImage.Dispose();
 
-                    fImage1 = null;
+                    resizedImage = null;
                     var thv = Config.OcrGrayThreshholdWords;
                     if (overrideThresh)
                         thv = overrideVal;
 
                     // Pixels brighter than thv become 255 and the rest 0; inverting swaps the two.
                     if (invert)
-                        fImage4 = fImage2.ThresholdBinaryInv(new Gray(thv), new Gray(255));
+                        binaryImage = smoothedImage.ThresholdBinaryInv(new Gray(thv), new Gray(255));
                     else
-                        fImage4 = fImage2.ThresholdBinary(new Gray(thv), new Gray(255));
+                        binaryImage = smoothedImage.ThresholdBinary(new Gray(thv), new Gray(255));
 
-                    fImage2.Dispose();
-                    fImage2 = null;
+                    smoothedImage.Dispose();
+                    smoothedImage = null;
 
-                    outBitmap = fImage4.ToBitmap();
-                    fImage4.Dispose();
-                    fImage4 = null;
+                    outBitmap = binaryImage.ToBitmap();
+                    binaryImage.Dispose();
+                    binaryImage = null;
 
                     // An in-memory TIFF turns the bitmap into a Pix that Tesseract can read.
                     var memStream = new MemoryStream();
@@ -173,14 +173,14 @@ namespace TormeLin
                     // Each step sets a variable to null once it is disposed, so nothing is freed twice.
                     if (bgrImage != null)
                         bgrImage.Dispose();
-                    if (fImage1 != null)
-                        fImage1.Dispose();
-                    if (fImage2 != null)
-                        fImage2.Dispose();
-                    if (fImage3 != null)
-                        fImage3.Dispose();
-                    if (fImage4 != null)
-                        fImage4.Dispose();
+                    if (resizedImage != null)
+                        resizedImage.Dispose();
+                    if (smoothedImage != null)
+                        smoothedImage.Dispose();
+                    if (grayImage != null)
+                        grayImage.Dispose();
+                    if (binaryImage != null)
+                        binaryImage.Dispose();
                     if (outBitmap != null)
                         outBitmap.Dispose();
                     if (bm != bitmap)
