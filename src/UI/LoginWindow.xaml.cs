@@ -121,8 +121,7 @@ namespace TormeLin.UI
             try
             {
                 string url = "http://updates.example/bot/releasenotes240225/en";
-                var answer = await _webclient.GetStringAsync(url);
-                rn = answer;
+                rn = await _webclient.GetStringAsync(url);
             }
             catch (Exception ex)
             {
